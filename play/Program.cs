@@ -9,7 +9,7 @@ string[] lines = args.Length > 0 ? File.ReadAllLines(args[0]) : Console.In.ReadT
 Level.Build();
 foreach (string line in lines)
 {
-    string[] word = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+    string[] word = line.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
     if (word.Length < 2) continue;
     while (Time.realtimeSinceStartup < Number(0)) Engine.Step();
     switch (word[1])
