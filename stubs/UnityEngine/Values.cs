@@ -43,7 +43,6 @@ namespace UnityEngine
         float angle;
 
         public static Quaternion identity => default;
-        public Vector3 eulerAngles => new(0, 0, angle);
 
         public static Quaternion Euler(float x, float y, float z) => new() { angle = z };
         public static Quaternion Inverse(Quaternion q) => Euler(0, 0, -q.angle);
