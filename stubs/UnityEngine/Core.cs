@@ -306,7 +306,7 @@ namespace UnityEngine
             var key = (part.GetType(), method);
             if (!methods.TryGetValue(key, out var m))
                 methods[key] = m = key.Item1.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            try { m?.Invoke(part, m.GetParameters().Length == 0 ? null : args); }
+            try { m?.Invoke(part, args); }
             catch (TargetInvocationException e) { Console.Error.WriteLine(e.InnerException); }
         }
 

@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace UnityEngine
 {
-    // A state is named by the scene; it goes to next when its clip of length seconds ends, or
-    // earlier by the first of its transitions whose trigger is set or bool is true by then.
+    // A state is named by the scene; when its clip of length seconds has ended, it takes the first of
+    // its transitions whose trigger is set or bool is true, or else goes to next.
     public class AnimatorState
     {
         public string name;
