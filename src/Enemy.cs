@@ -17,6 +17,7 @@ public class Enemy : MonoBehaviour
     private bool hasCollided;
 
     private bool hasTriggered;
+    private bool isDead;
     [HideInInspector]
     public bool dropsCoin = true;
 
@@ -127,6 +128,12 @@ public class Enemy : MonoBehaviour
 
     public void KillEnemy()
     {
+        // Destroy waits for the frame's end, so a second call in the same frame is ignored.
+        if (isDead)
+        {
+            return;
+        }
+        isDead = true;
         if (GetComponent<EnemyShoot>())
         {
             if(enemyShootScript.canExplode)

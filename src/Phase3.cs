@@ -16,6 +16,7 @@ public class Phase3 : MonoBehaviour
     public GameObject transition;
 
     private bool phase3_5isCalled;
+    private bool deathIsCalled;
 
     private CameraShake cameraShake;
 
@@ -51,10 +52,10 @@ public class Phase3 : MonoBehaviour
             Phase3_5();
         }
 
-        // Runs every frame while HP stays 0, so particles and DeathWait coroutines repeat until
-        // the object is destroyed.
-        if (hpScript.currentHP == 0)
+        // HP stays 0 until DeathWait destroys the object, so the death runs only once.
+        if (hpScript.currentHP == 0 && !deathIsCalled)
         {
+            deathIsCalled = true;
             if (GameObject.Find("Player"))
             {
                 playerScript = GameObject.Find("Player").GetComponent<Player>();

@@ -361,7 +361,11 @@ public class JobTests
         Run(3.5f);
         var enemy = Spawn("Enemy1", 10, 0, still: true);
         hp.currentHP = 130;
+        // A slow frame runs five physics steps before the enemy is destroyed.
+        Engine.frameTime = 0.1f;
         Engine.Step();
+        Engine.frameTime = 1f / 60;
+        Assert.Equal(1, game.enemiesKilled);
         Input.leftButton = true;
         int bossBullets = Count(@"Instantiate BossBullet\(");
         int bullets = Count(@"Instantiate Bullet\(");
@@ -424,7 +428,10 @@ public class JobTests
         Assert.Equal(27, hp.currentHP);
         var enemyBullet = Spawn("EnemyBullet", 5, 5);
         hp.currentHP = 0;
+        const string deathParticles = @"Instantiate Particles\(Clone\) at \(0.00, 8.00\)";
+        int particles = Count(deathParticles);
         Run(1.2f);
+        Assert.Equal(particles + 1, Count(deathParticles));
         Assert.True(game.gameOverVictory);
         Assert.False(enemyBullet);
         Assert.False(GameObject.Find("Enemy2(Clone)"));
