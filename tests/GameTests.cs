@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test builds the level as the play program does, then drives it as an input script would.
-public class JobTests
+public class GameTests
 {
     StringWriter log;
     GameObject player;
