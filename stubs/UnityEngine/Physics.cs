@@ -5,14 +5,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
+    // The scripts push only with impulses, which change the velocity at once.
+    public enum ForceMode2D { Impulse }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float mass = 1;
 
-        public void AddForce(Vector2 force, ForceMode2D mode) => velocity += force / mass * (mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime);
+        public void AddForce(Vector2 force, ForceMode2D mode) => velocity += force;
         public void MovePosition(Vector2 position) => transform.position = position;
     }
 
